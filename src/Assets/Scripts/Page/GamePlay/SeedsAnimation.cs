@@ -1,0 +1,27 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SeedsAnimation : MonoBehaviour {
+
+    public Sprite[] Self;
+
+    public void Set_Sprite1(Sprite sprite1)
+    {
+        Self = new Sprite[2];
+        Self[0] = sprite1;
+    }
+
+    public void Set_Sprite2(Sprite sprite2)
+    {
+        Self[1] = sprite2;
+    }
+
+    public IEnumerator ChangeSprite()
+    {
+        Page_GamePlay.Instance.Seeds[Page_GamePlay.Instance.FoundErrorCount].GetComponent<Image>().sprite = Self[1];
+        Page_GamePlay.Instance.Seeds[Page_GamePlay.Instance.FoundErrorCount].GetComponent<Image>().SetNativeSize();
+        yield return null;
+    }
+}
