@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using SimpleJSON;
 public class StageLayer : MonoBehaviour
 {
     public static StageLayer Instance;
@@ -199,7 +198,7 @@ public class StageLayer : MonoBehaviour
 
             Debug.Log( "[Currentcount] "+ (Currentcount + i));
 
-            if (Singleton<GameManager>.Instance.CurrentModeStatus == GameManager.Mode_Status.NormalMode)
+            if (Singleton<GameManager>.Instance.CurrentModeStatus == GameManager.Mode_Status.EasyMode)
             {
                 List<GameData> GameData = new List<GameData>();
 

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using PictureHunt.Server;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// One run of the player, as a user starts it, against the server stand-in started in-process on a free
+// loopback port; each game gets a fresh data folder unless it is handed the one of an earlier run.
+public sealed class Game
+{
+    public static readonly DateTime Day = new DateTime(2026, 12, 10);
+    public static readonly GameServer Server = GameServer.Start("http://127.0.0.1:0", Day);
+
+    private readonly StringWriter output = new StringWriter();
+
+    public Game(string scene = "CompanyLogo", string data = null, string server = null)
+    {
+        Data = data ?? Directory.CreateTempSubdirectory("picturehunt").FullName;
+        Player = new Player(server ?? Url, Data, output);
+        EngineHost.LoadScene(scene);
+    }
+
+    public static string Url { get { return Server.Address + "/PictureHunt/index.php"; } }
+
+    public string Data { get; private set; }
+
+    public Player Player { get; private set; }
+
+    public string UID { get { return GameManager.Instance.PlayerUID; } }
+
+    // The commands, as typed into the player; what it printed.
+    public string Do(params string[] commands)
+    {
+        output.GetStringBuilder().Clear();
+        foreach (string command in commands) Player.Command(command);
+        return output.ToString();
+    }
+
+    // A first start up to the title, then a guest sign-up.
+    public static Game Guest()
+    {
+        Game game = new Game();
+        game.Do("wait 12", "click Btn_Guest_Login", "wait 1");
+        return game;
+    }
+
+    // A guest on the stage, the daily panel closed.
+    public static Game OnStage()
+    {
+        Game game = Guest();
+        game.Do("click Btn_Start", "wait 3", "wait 1.5", "click dailypanel/Btn_exit");
+        return game;
+    }
+}
