@@ -1,5 +1,5 @@
 // The stand-in for the game's HTTP server. A game's server is not rebuilt: this plain server only lets
-// Rennerio.GameConnect and its callers run (protocol: /work/shared/SERVER.md). It listens on loopback only,
+// Rennerio.GameConnect and its callers run (its protocol is read off GameConnect). It listens on loopback only,
 // keeps the accounts in memory keyed by UID, and answers each action (a form POSTed to any path ending in
 // index.php, field "action") from the request and that state. Under /files/ it serves by GET what it builds
 // from content.json (the pack list, the map files, zip "bundles" of placeholder art and sound, their
