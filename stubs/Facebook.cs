@@ -57,12 +57,6 @@ namespace Facebook.Unity
             public string Error { get; set; }
         }
 
-        private static readonly Dictionary<string, string> User = new Dictionary<string, string>
-        {
-            { "id", Environment.GetEnvironmentVariable("FB_USER_ID") ?? "100001" },
-            { "name", Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "Player" },
-            { "email", Environment.GetEnvironmentVariable("FB_USER_EMAIL") ?? "player@localhost" }
-        };
         private static int posts;
 
         // Set by the host: the user cancels the next dialog.
@@ -72,9 +66,11 @@ namespace Facebook.Unity
 
         public static bool IsLoggedIn { get; private set; }
 
+        // No sign-in is kept from an earlier run.
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
         {
             IsInitialized = true;
+            IsLoggedIn = false;
             onInitComplete();
         }
 
@@ -116,6 +112,19 @@ namespace Facebook.Unity
             Result result = Dialog();
             if (!result.Cancelled) result.RawResult = JsonConvert.SerializeObject(new Dictionary<string, string> { { "request", User["id"] + "_" + ++posts }, { "message", message } });
             callback(result);
+        }
+
+        private static Dictionary<string, string> User
+        {
+            get
+            {
+                return new Dictionary<string, string>
+                {
+                    { "id", Environment.GetEnvironmentVariable("FB_USER_ID") ?? "100001" },
+                    { "name", Environment.GetEnvironmentVariable("FB_USER_NAME") ?? "Player" },
+                    { "email", Environment.GetEnvironmentVariable("FB_USER_EMAIL") ?? "player@localhost" }
+                };
+            }
         }
 
         private static Result LogIn(IEnumerable<string> permissions)

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using Facebook.Unity;
 using PictureHunt.Server;
 using UnityEngine;
+using UnityEngine.Advertisements;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -16,6 +18,10 @@ public sealed class Game
 
     public Game(string scene = "CompanyLogo", string data = null, string server = null)
     {
+        Advertisement.Ready = true;
+        Advertisement.Outcome = ShowResult.Finished;
+        FB.CancelNext = false;
+        Environment.SetEnvironmentVariable("FB_USER_ID", "fb-" + Guid.NewGuid().ToString("N"));
         Data = data ?? Directory.CreateTempSubdirectory("picturehunt").FullName;
         Player = new Player(server ?? Url, Data, output);
         EngineHost.LoadScene(scene);
@@ -37,11 +43,28 @@ public sealed class Game
         return output.ToString();
     }
 
+    // What the game logged (Debug.Log) while the commands ran.
+    public string Log(params string[] commands)
+    {
+        TextWriter error = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        try
+        {
+            Do(commands);
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        return log.ToString();
+    }
+
     // A first start up to the title, then a guest sign-up.
     public static Game Guest()
     {
         Game game = new Game();
-        game.Do("wait 12", "click Btn_Guest_Login", "wait 1");
+        game.Do("wait 15", "click Btn_Guest_Login", "wait 1");
         return game;
     }
 
