@@ -53,14 +53,16 @@ public class Player
         }
     }
 
-    // One command, then one frame; false for quit.
+    // One command, then one frame; a click, slide or typing is given in that frame, after Start as in Unity.
+    // False for quit.
     public bool Command(string line)
     {
         string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
         string name = words.Length > 1 ? words[1] : string.Empty;
         string rest = words.Length > 2 ? words[2] : string.Empty;
-        float frames = 1;
+        int frames = 1;
+        Action input = null;
         switch (words[0])
         {
             case "quit":
@@ -72,7 +74,7 @@ public class Player
                 FB.CancelNext = true;
                 break;
             case "wait":
-                frames = Number(name) / Step;
+                frames = Math.Max(1, (int)Math.Round(Number(name) / Step));
                 break;
             case "touch":
                 EngineHost.Touch(new Vector2(Number(name), Number(rest)));
@@ -82,23 +84,33 @@ public class Player
                 if (target != null) EngineHost.Touch(target.transform.position);
                 break;
             case "click":
-                Button button = Find<Button>(name);
-                if (button != null && !button.interactable) output.WriteLine(name + " is off");
-                else if (button != null) button.onClick.Invoke();
+                input = () =>
+                {
+                    Button button = Find<Button>(name);
+                    if (button != null && !button.interactable) output.WriteLine(name + " is off");
+                    else if (button != null) button.onClick.Invoke();
+                };
                 break;
             case "slide":
-                Slider slider = Find<Slider>(name);
-                if (slider != null) slider.value = Number(rest);
+                input = () =>
+                {
+                    Slider slider = Find<Slider>(name);
+                    if (slider != null) slider.value = Number(rest);
+                };
                 break;
             case "type":
-                InputField field = Find<InputField>(name);
-                if (field != null) field.text = rest;
+                input = () =>
+                {
+                    InputField field = Find<InputField>(name);
+                    if (field != null) field.text = rest;
+                };
                 break;
             default:
                 output.WriteLine("unknown command: " + words[0]);
                 break;
         }
-        for (int i = 0; i < frames; i++) EngineHost.Frame(Step);
+        EngineHost.Frame(Step, input);
+        for (int i = 1; i < frames; i++) EngineHost.Frame(Step);
         return true;
     }
 

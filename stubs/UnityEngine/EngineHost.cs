@@ -107,7 +107,9 @@ namespace UnityEngine
             if (SceneLoaded != null) SceneLoaded(name);
         }
 
-        public static void Frame(float seconds)
+        // One frame: Start where due, then the host's input (clicks, as Unity's event system gives them), Update,
+        // coroutines, and at the end what was destroyed or loaded.
+        public static void Frame(float seconds, Action input = null)
         {
             Time.unscaledDeltaTime = seconds;
             Time.deltaTime = seconds * Time.timeScale;
@@ -126,6 +128,7 @@ namespace UnityEngine
                     Send(mb, "Start");
                 }
             }
+            if (input != null) input();
             foreach (MonoBehaviour mb in Behaviours.ToArray())
             {
                 if (mb.live && mb.started) Send(mb, "Update");
