@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public static event Action<string> SceneLoaded;
 
-        internal static float GameTime { get { return Time.time; } }
-
         // The live root objects, the scene's and those kept across loads.
         public static List<GameObject> Scene { get { return new List<GameObject>(Roots); } }
 
@@ -214,20 +212,36 @@ namespace UnityEngine
         {
             foreach (Component c in go.components.ToArray())
             {
-                if (c is MonoBehaviour mb && mb.live)
-                {
-                    mb.live = false;
-                    Stop(mb);
-                    Send(mb, "OnDisable");
-                }
+                if (c is MonoBehaviour mb) Disable(mb);
             }
             foreach (Transform child in go.transform.children.ToArray()) Deactivate(child.gameObject);
         }
 
+        private static void Disable(MonoBehaviour mb)
+        {
+            if (!mb.live) return;
+            mb.live = false;
+            Stop(mb);
+            Send(mb, "OnDisable");
+        }
+
+        // Destroys an object with its children, or one component.
         private static void Kill(Object target)
         {
-            GameObject go = target as GameObject ?? ((Component)target).gameObject;
-            if (go.destroyed) return;
+            Component component = target as Component;
+            if (target.destroyed) return;
+            if (component != null && !(component is Transform))
+            {
+                if (component is MonoBehaviour mb)
+                {
+                    Disable(mb);
+                    Behaviours.Remove(mb);
+                }
+                component.destroyed = true;
+                component.gameObject.components.Remove(component);
+                return;
+            }
+            GameObject go = component == null ? (GameObject)target : component.gameObject;
             if (go.activeInHierarchy) Deactivate(go);
             if (go.transform.up == null) Roots.Remove(go);
             else go.transform.up.children.Remove(go.transform);

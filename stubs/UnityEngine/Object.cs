@@ -57,7 +57,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f)
         {
-            EngineHost.Doomed.Add(new KeyValuePair<Object, float>(obj, EngineHost.GameTime + t));
+            EngineHost.Doomed.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
         }
 
         public static void DontDestroyOnLoad(Object target)
