@@ -5,7 +5,16 @@ using PictureHunt.Server;
 using UnityEngine;
 using UnityEngine.Advertisements;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+// Every test class is in this one collection: the engine is one per process, so they run one at a time, and
+// when they are done the data folders go.
+[Xunit.CollectionDefinition("Game")]
+public sealed class Games : Xunit.ICollectionFixture<Games>, IDisposable
+{
+    public void Dispose()
+    {
+        Directory.Delete(Game.Folder, true);
+    }
+}
 
 // One run of the player, as a user starts it, against the server stand-in started in-process on a free
 // loopback port; each game gets a fresh data folder unless it is handed the one of an earlier run.
@@ -14,6 +23,7 @@ public sealed class Game
     public static readonly DateTime Day = new DateTime(2026, 12, 10);
     public static readonly GameServer Server = GameServer.Start("http://127.0.0.1:0", Day);
 
+    public static readonly string Folder = Directory.CreateTempSubdirectory("picturehunt").FullName;
     private readonly StringWriter output = new StringWriter();
 
     public Game(string scene = "CompanyLogo", string data = null, string server = null)
@@ -22,9 +32,15 @@ public sealed class Game
         Advertisement.Outcome = ShowResult.Finished;
         FB.CancelNext = false;
         Environment.SetEnvironmentVariable("FB_USER_ID", "fb-" + Guid.NewGuid().ToString("N"));
-        Data = data ?? Directory.CreateTempSubdirectory("picturehunt").FullName;
+        Data = data ?? NewFolder();
         Player = new Player(server ?? Url, Data, output);
         EngineHost.LoadScene(scene);
+    }
+
+    // A fresh data folder, deleted with the others when the tests end.
+    public static string NewFolder()
+    {
+        return Directory.CreateDirectory(Path.Combine(Folder, Guid.NewGuid().ToString("N"))).FullName;
     }
 
     public static string Url { get { return Server.Address + "/PictureHunt/index.php"; } }

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Jobs 20 to 26: playing a level, and the rules they rest on.
+[Collection("Game")]
 public class GamePlayTests
 {
     private static readonly string[] Differences = Enumerable.Range(1, 5).Select(i => "tap Picture_Top/ErrorPoint" + i + "_Item").ToArray();

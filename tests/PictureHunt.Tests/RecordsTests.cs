@@ -7,6 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // GameManager's records and DailyLogin, reached as the game reaches them, with no server set up.
+[Collection("Game")]
 public class RecordsTests
 {
     private static readonly IList Packs = (IList)((IDictionary)Json.Deserialize(
@@ -15,7 +16,7 @@ public class RecordsTests
     private static GameManager Fresh(string data = null)
     {
         EngineHost.Reset();
-        Application.persistentDataPath = data ?? Directory.CreateTempSubdirectory("picturehunt").FullName;
+        Application.persistentDataPath = data ?? Game.NewFolder();
         return Singleton<GameManager>.Instance;
     }
 

@@ -9,12 +9,13 @@ using UnityEngine;
 using Xunit;
 
 // GameConnect and GameManager against the server stand-in, with no scene: frames run until the answer is in.
+[Collection("Game")]
 public class ServerTests
 {
     private static void Fresh(bool setUp = true)
     {
         EngineHost.Reset();
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("picturehunt").FullName;
+        Application.persistentDataPath = Game.NewFolder();
         if (setUp) GameConnect.Instance.SetUp(Game.Url);
     }
 

@@ -4,6 +4,7 @@ using UnityEngine.Advertisements;
 using Xunit;
 
 // Jobs 15 to 19: the shop, and the rules they rest on.
+[Collection("Game")]
 public class ShopTests
 {
     private static Game Shop()

@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 7 to 14: the stage, and the rules they rest on.
+[Collection("Game")]
 public class StageTests
 {
     // A guest with these records made by the game's own save calls, on the stage with the daily panel closed.

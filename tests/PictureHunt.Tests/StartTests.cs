@@ -6,6 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 1 to 6, 27 and 28: start-up, loading, the title, the developer scenes.
+[Collection("Game")]
 public class StartTests
 {
     private const string NoServer = "http://127.0.0.1:1/PictureHunt/index.php";
