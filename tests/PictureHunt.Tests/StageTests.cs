@@ -128,8 +128,9 @@ public class StageTests
         Assert.Contains("button Canvas/SetupPanel/Window_Cast/Btn_CloseCast", game.Do("click Btn_Cast", "show"));
         Assert.DoesNotContain("SetupPanel", game.Do("click Btn_CloseCast", "click Btn_Close", "show"));
 
-        Game again = new Game(data: game.Data);
-        Assert.Contains("slider Canvas/SetupPanel/VolumeBar: 0/1", again.Do("wait 10", "click Btn_Start", "wait 4", "click Btn_IntoFooterMenu", "click Button_Setting", "show"));
+        string next = new Game(data: game.Data).Do("wait 10", "click Btn_Start", "wait 4", "click Btn_IntoFooterMenu", "click Button_Setting", "wait 0.1", "show");
+        Assert.Contains("slider Canvas/SetupPanel/VolumeBar: 0/1\nslider Canvas/SetupPanel/SoundBar: 1/1", next);
+        Assert.Equal(0f, GameManager.Instance.MusicPlayer.volume);
     }
 
     [Fact]
