@@ -22,7 +22,7 @@ public class Player
     {
         this.output = output;
         EngineHost.Reset();
-        Application.persistentDataPath = System.IO.Path.GetFullPath(data);
+        Application.persistentDataPath = Path.GetFullPath(data);
         Directory.CreateDirectory(Application.persistentDataPath);
         Scenes.Register();
         EngineHost.SceneLoaded += name =>

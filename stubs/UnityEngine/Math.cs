@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static Vector2 zero { get { return new Vector2(0, 0); } }
 
-        public static Vector2 one { get { return new Vector2(1, 1); } }
-
         public static implicit operator Vector3(Vector2 v)
         {
             return new Vector3(v.x, v.y, 0);
@@ -175,11 +173,6 @@ namespace UnityEngine
         public static int Range(int min, int max)
         {
             return Source.Next(min, max);
-        }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)Source.NextDouble() * (max - min);
         }
     }
 }
