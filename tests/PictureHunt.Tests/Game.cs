@@ -84,11 +84,21 @@ public sealed class Game
         return game;
     }
 
-    // A guest on the stage, the daily panel closed.
-    public static Game OnStage()
+    // A guest on the stage, the daily panel closed; first, the records of levels 1 to levels of a pack are made
+    // by the game's own save calls.
+    public static Game OnStage(GameManager.Mode_Status mode = GameManager.Mode_Status.EasyMode, string pack = "free-1", int levels = 0, int stars = 0)
     {
         Game game = Guest();
-        game.Do("click Btn_Start", "wait 3", "wait 1.5", "click dailypanel/Btn_exit");
+        GameManager manager = GameManager.Instance;
+        manager.TagName = pack;
+        manager.CurrentModeStatus = mode;
+        for (int level = 1; level <= levels; level++)
+        {
+            manager.GameLevel = level.ToString();
+            manager.Save_GameData(stars, 5, 45f);
+        }
+        manager.CurrentModeStatus = GameManager.Mode_Status.EasyMode;
+        game.Do("click Btn_Start", "wait 4", "click dailypanel/Btn_exit");
         return game;
     }
 }

@@ -19,35 +19,19 @@ public class GamePlayTests
         return commands.Concat(more).ToArray();
     }
 
-    // A guest at level 1 of free-1 up to the item window, past the first-play guide.
-    private static Game Level()
-    {
-        Game game = Game.Guest();
-        game.Do("click Btn_Start", "wait 4", "click dailypanel/Btn_exit", "click Btn_IntoStage", "click Btn_EnterGame[0]", "wait 3.5", "touch 0 0");
-        return game;
-    }
-
-    // The same, playing without an item, the countdown over.
+    // A guest playing level 1 of free-1 without an item, past the first-play guide, the countdown over.
     private static Game Play()
     {
-        Game game = Level();
-        game.Do("click Btn_Cancel", "wait 3");
+        Game game = Game.OnStage();
+        game.Do("click Btn_IntoStage", "click Btn_EnterGame[0]", "wait 3.5", "touch 0 0", "click Btn_Cancel", "wait 3");
         return game;
     }
 
     // A guest with all hard stars of free-1, in its challenge run, the countdown over.
     private static Game Challenge()
     {
-        Game game = Game.Guest();
-        GameManager manager = GameManager.Instance;
-        manager.TagName = "free-1";
-        manager.CurrentModeStatus = GameManager.Mode_Status.HardMode;
-        for (int level = 1; level <= 6; level++)
-        {
-            manager.GameLevel = level.ToString();
-            manager.Save_GameData(3, 5, 45f);
-        }
-        game.Do("click Btn_Start", "wait 4", "click dailypanel/Btn_exit", "click Btn_Image_ChMode01_OK", "click Btn_Image_ChMode02_OK", "click Btn_ChallengeModeYes", "wait 6");
+        Game game = Game.OnStage(GameManager.Mode_Status.HardMode, "free-1", 6, 3);
+        game.Do("click Btn_Image_ChMode01_OK", "click Btn_Image_ChMode02_OK", "click Btn_ChallengeModeYes", "wait 6");
         return game;
     }
 
@@ -210,8 +194,8 @@ public class GamePlayTests
     [Fact]
     public void TheFirstPlayGuideClosesOnATouchAndOpensTheItemWindow()
     {
-        Game game = Game.Guest();
-        game.Do("click Btn_Start", "wait 4", "click dailypanel/Btn_exit", "click Btn_IntoStage", "click Btn_EnterGame[0]", "wait 3.5");
+        Game game = Game.OnStage();
+        game.Do("click Btn_IntoStage", "click Btn_EnterGame[0]", "wait 3.5");
         Assert.True(Page.Text_taps.activeInHierarchy);
         game.Do("touch 0 0");
         Assert.False(Page.NoviceTeachingPanel.activeSelf);
@@ -241,14 +225,8 @@ public class GamePlayTests
     [Fact]
     public void WinningTheLastFreeLevelWithoutTheBookLeadsToBuyingIt()
     {
-        Game game = Game.Guest();
-        GameManager.Instance.TagName = "free-1";
-        for (int level = 1; level <= 5; level++)
-        {
-            GameManager.Instance.GameLevel = level.ToString();
-            GameManager.Instance.Save_GameData(1, 5, 20f);
-        }
-        game.Do("click Btn_Start", "wait 4", "click dailypanel/Btn_exit", "click Btn_IntoStage", "click Btn_Switch_PagesRight", "click Btn_EnterGame[2]", "wait 3.5", "touch 0 0", "click Btn_Cancel", "wait 3");
+        Game game = Game.OnStage(GameManager.Mode_Status.EasyMode, "free-1", 5, 1);
+        game.Do("click Btn_IntoStage", "click Btn_Switch_PagesRight", "click Btn_EnterGame[2]", "wait 3.5", "touch 0 0", "click Btn_Cancel", "wait 3");
         game.Do(Then(Differences, "wait 3"));
         Assert.True(GameManager.Instance.isDLCFlow);
         Assert.Contains("button Canvas/DLCFlow_Object[0]/Button_Shop_help[1]", game.Do("click WinButton_BackStage", "wait 3", "show"));

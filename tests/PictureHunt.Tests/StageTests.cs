@@ -7,23 +7,6 @@ using Xunit;
 [Collection("Game")]
 public class StageTests
 {
-    // A guest with these records made by the game's own save calls, on the stage with the daily panel closed.
-    private static Game Stage(GameManager.Mode_Status mode, string pack, int levels, int stars)
-    {
-        Game game = Game.Guest();
-        GameManager manager = GameManager.Instance;
-        manager.TagName = pack;
-        manager.CurrentModeStatus = mode;
-        for (int level = 1; level <= levels; level++)
-        {
-            manager.GameLevel = level.ToString();
-            manager.Save_GameData(stars, 5, 45f);
-        }
-        manager.CurrentModeStatus = GameManager.Mode_Status.EasyMode;
-        game.Do("click Btn_Start", "wait 4", "click dailypanel/Btn_exit");
-        return game;
-    }
-
     private static PackLayer Packs { get { return Page_Stage.Instance.mPackLayer; } }
 
     [Fact]
@@ -65,13 +48,13 @@ public class StageTests
     [Fact]
     public void PackLocksFollowTheMode()
     {
-        Stage(GameManager.Mode_Status.EasyMode, "free-1", 5, 3);
+        Game.OnStage(GameManager.Mode_Status.EasyMode, "free-1", 5, 3);
         Assert.False(Packs.is_CurrentPackLock);
         Assert.False(Packs.Image_AllStar.gameObject.activeSelf);
         Packs.Btn_Mode_Hard.onClick.Invoke();
         Assert.True(Packs.LockImage.activeSelf);
 
-        Stage(GameManager.Mode_Status.EasyMode, "free-1", 6, 3);
+        Game.OnStage(GameManager.Mode_Status.EasyMode, "free-1", 6, 3);
         Assert.True(Packs.Image_AllStar.gameObject.activeSelf);
         Packs.Btn_Mode_Hard.onClick.Invoke();
         Assert.False(Packs.is_CurrentPackLock);
@@ -87,7 +70,7 @@ public class StageTests
     [Fact]
     public void TheLevelListShowsThreeLevelsAPageEachOpenOnceTheOneBeforeHasAStar()
     {
-        Game game = Stage(GameManager.Mode_Status.EasyMode, "free-1", 1, 2);
+        Game game = Game.OnStage(GameManager.Mode_Status.EasyMode, "free-1", 1, 2);
         string page = game.Do("click Btn_IntoStage", "show");
         Assert.Contains("button Canvas/mStageLayer/Btn_EnterGame[1]\n", page);
         Assert.Contains("button Canvas/mStageLayer/Btn_EnterGame[2] (off)", page);
@@ -104,14 +87,14 @@ public class StageTests
     [Fact]
     public void HardLevelsOpenOnHardStars()
     {
-        Game game = Stage(GameManager.Mode_Status.EasyMode, "free-1", 6, 1);
+        Game game = Game.OnStage(GameManager.Mode_Status.EasyMode, "free-1", 6, 1);
         Assert.Contains("button Canvas/mStageLayer/Btn_EnterGame[1] (off)", game.Do("click Btn_Mode_Hard", "click Btn_IntoStage", "show"));
     }
 
     [Fact]
     public void ALevelButtonPlaysThatLevel()
     {
-        Game game = Stage(GameManager.Mode_Status.EasyMode, "free-1", 1, 1);
+        Game game = Game.OnStage(GameManager.Mode_Status.EasyMode, "free-1", 1, 1);
         Assert.Contains("scene: LoadingScene\nscene: GamePlay", game.Do("click Btn_IntoStage", "click Btn_EnterGame[1]", "wait 3"));
         Assert.Equal("2", GameManager.Instance.GameLevel);
         Assert.Equal("free-1_2.json", GameManager.Instance.MapFileName);
@@ -147,7 +130,7 @@ public class StageTests
     [Fact]
     public void LinkingAFacebookUserBoundElsewhereTakesOverThatAccount()
     {
-        Game first = Stage(GameManager.Mode_Status.EasyMode, "free-1", 1, 2);
+        Game first = Game.OnStage(GameManager.Mode_Status.EasyMode, "free-1", 1, 2);
         string uid = first.UID, facebook = Environment.GetEnvironmentVariable("FB_USER_ID");
         first.Do("click Button_FB_out", "wait 0.5");
 
@@ -199,7 +182,7 @@ public class StageTests
     [Fact]
     public void FullHardStarsOpenTheChallengeThroughItsIntroWindows()
     {
-        Game game = Stage(GameManager.Mode_Status.HardMode, "free-1", 6, 3);
+        Game game = Game.OnStage(GameManager.Mode_Status.HardMode, "free-1", 6, 3);
         game.Do("click Btn_Image_ChMode01_OK", "click Btn_Image_ChMode02_OK");
         Assert.Contains("button Canvas/Window_ChallengeMode/Btn_ChallengeModeYes", game.Do("show"));
         Assert.Contains("未開放！\\n敬請期待", game.Do("click Btn_Modes[2]", "show"));
