@@ -26,12 +26,16 @@ namespace UnityEngine
 
         internal void Resume()
         {
-            if (done || frame == Time.frameCount) return;
-            WWW www = wait as WWW;
-            AsyncOperation op = wait as AsyncOperation;
-            Coroutine inner = wait as Coroutine;
-            if (wait is WaitForSeconds ? Time.time < resumeAt : www != null ? !www.isDone : op != null ? !op.isDone : inner != null && !inner.done) return;
-            Next();
+            if (!done && frame != Time.frameCount && !Waiting()) Next();
+        }
+
+        // null and WaitForEndOfFrame wait for the next frame only.
+        private bool Waiting()
+        {
+            if (wait is WaitForSeconds) return Time.time < resumeAt;
+            if (wait is WWW) return !((WWW)wait).isDone;
+            if (wait is AsyncOperation) return !((AsyncOperation)wait).isDone;
+            return wait is Coroutine && !((Coroutine)wait).done;
         }
 
         internal void Next()
