@@ -4,6 +4,7 @@
 // Commands, one a line; one frame runs after each: click NAME, tap NAME, touch X Y, slide NAME VALUE,
 // type NAME TEXT, wait SECONDS, decline, show, quit. Debug.Log goes to standard error.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -118,7 +119,7 @@ public class Player
     public void Show()
     {
         output.WriteLine("scene: " + Scene);
-        foreach (Transform t in EngineHost.Scene.SelectMany(go => Scenes.Below(go.transform, true)))
+        foreach (Transform t in Active())
         {
             string path = Scenes.Path(t);
             Text text = t.GetComponent<Text>();
@@ -143,9 +144,15 @@ public class Player
         return value.ToString("0.##", CultureInfo.InvariantCulture);
     }
 
+    // Every object active in the hierarchy, in hierarchy order.
+    private static IEnumerable<Transform> Active()
+    {
+        return EngineHost.Scene.SelectMany(go => Scenes.Below(go.transform, true));
+    }
+
     private GameObject Find(string name)
     {
-        Transform[] found = EngineHost.Scene.SelectMany(go => Scenes.Below(go.transform, true)).Where(t => Scenes.Path(t) == name || Scenes.Path(t).EndsWith("/" + name)).ToArray();
+        Transform[] found = Active().Where(t => Scenes.Named(t, name)).ToArray();
         if (found.Length == 1) return found[0].gameObject;
         output.WriteLine(found.Length == 0 ? "no active object " + name : name + " is ambiguous: " + string.Join(", ", found.Select(Scenes.Path)));
         return null;

@@ -207,7 +207,13 @@ public static class Scenes
     // The object at a path (or the end of one) below root; names repeated among siblings are told apart by #n.
     public static Transform Find(Transform root, string path)
     {
-        return Below(root, false).FirstOrDefault(t => Path(t) == path || Path(t).EndsWith("/" + path));
+        return Below(root, false).FirstOrDefault(t => Named(t, path));
+    }
+
+    public static bool Named(Transform t, string path)
+    {
+        string full = Path(t);
+        return full == path || full.EndsWith("/" + path);
     }
 
     public static IEnumerable<Transform> Below(Transform root, bool activeOnly)
