@@ -1,6 +1,7 @@
 // The stand-in for the game's HTTP server. A game's server is not rebuilt: this plain server only lets
 // Rennerio.GameConnect and its callers run (its protocol is read off GameConnect). It listens on loopback only,
-// keeps the accounts in memory keyed by UID, and answers each action (a form POSTed to any path ending in
+// keeps the accounts keyed by UID, one file each in its data folder (read at start, written on each change, so a
+// restart continues them), and answers each action (a form POSTed to any path ending in
 // index.php, field "action") from the request and that state. Under /files/ it serves by GET what it builds
 // from content.json (the pack list, the map files, zip "bundles" of placeholder art and sound, their
 // manifests) and the player data each account uploaded.
@@ -38,19 +39,33 @@ namespace PictureHunt.Server
             Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
         };
 
+        // The actions that may change an account; after each, its file is written.
+        private static readonly HashSet<string> Changes = new HashSet<string>
+        {
+            "Login", "UpdateFacebookAccount", "Upload_PlayerData", "UpdateDailyInfo", "UseTimeItem",
+            "Hint", "GameOver", "verify_Ads", "FailFlow", "BuyChip", "Update_Ch_Mode1"
+        };
+
         private readonly object Lock = new object();
         private readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
         private WebApplication App;
+        private string Folder;
 
         public string Address { get; private set; }
-        public DateTime Today { get; set; }
+        public DateTime Today { get; private set; }
         public Content Content { get; private set; }
 
-        public static GameServer Start(string url, DateTime today)
+        public static GameServer Start(string url, DateTime today, string data)
         {
             GameServer server = new GameServer();
             server.Today = today;
             server.Content = JsonSerializer.Deserialize<Content>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "content.json")), Json);
+            server.Folder = Directory.CreateDirectory(data).FullName;
+            foreach (string file in Directory.GetFiles(server.Folder, "*.json"))
+            {
+                Account account = JsonSerializer.Deserialize<Account>(File.ReadAllBytes(file), Json);
+                server.Accounts[account.UID] = account;
+            }
 
             // Only the port of the url is used: the server always binds 127.0.0.1.
             WebApplicationBuilder builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions());
@@ -111,7 +126,11 @@ namespace PictureHunt.Server
             object answer;
             lock (Lock)
             {
-                answer = Act(form, files);
+                answer = Act(form, files, out Account account);
+                if (account != null && Changes.Contains(form["action"].ToString()))
+                {
+                    File.WriteAllBytes(Path.Combine(Folder, account.UID + ".json"), JsonSerializer.SerializeToUtf8Bytes(account, Json));
+                }
             }
             if (answer == null)
             {
@@ -130,13 +149,14 @@ namespace PictureHunt.Server
             }
         }
 
-        // One action, under the lock: an object to answer as JSON, a string as plain text, null for 400.
-        private object Act(IFormCollection form, string files)
+        // One action, under the lock: an object to answer as JSON, a string as plain text, null for 400; the
+        // account it acted on.
+        private object Act(IFormCollection form, string files, out Account account)
         {
             string Field(string key) => form[key].ToString();
 
             string uid = Field("UID");
-            Account account = uid == "" ? null : Open(uid);
+            account = uid == "" ? null : Open(uid);
 
             switch (Field("action"))
             {

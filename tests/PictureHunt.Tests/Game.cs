@@ -17,13 +17,15 @@ public sealed class Games : Xunit.ICollectionFixture<Games>, IDisposable
 }
 
 // One run of the player, as a user starts it, against the server stand-in started in-process on a free
-// loopback port; each game gets a fresh data folder unless it is handed the one of an earlier run.
+// loopback port and a fresh folder of its own; each game gets a fresh data folder unless it is handed the one of an
+// earlier run.
 public sealed class Game
 {
     public static readonly DateTime Day = new DateTime(2026, 12, 10);
-    public static readonly GameServer Server = GameServer.Start("http://127.0.0.1:0", Day);
-
     public static readonly string Folder = Directory.CreateTempSubdirectory("picturehunt").FullName;
+    private static readonly string ServerData = NewFolder();
+
+    public static GameServer Server { get; private set; } = GameServer.Start("http://127.0.0.1:0", Day, ServerData);
     private readonly StringWriter output = new StringWriter();
 
     public Game(string scene = "CompanyLogo", string data = null, string server = null)
@@ -41,6 +43,13 @@ public sealed class Game
     public static string NewFolder()
     {
         return Directory.CreateDirectory(Path.Combine(Folder, Guid.NewGuid().ToString("N"))).FullName;
+    }
+
+    // The server stopped and started again, on the same port and folder, with that date.
+    public static void RestartServer(DateTime today)
+    {
+        Server.Stop();
+        Server = GameServer.Start(Server.Address, today, ServerData);
     }
 
     public static string Url { get { return Server.Address + "/PictureHunt/index.php"; } }

@@ -10,25 +10,27 @@ public class StageTests
     private static PackLayer Packs { get { return Page_Stage.Instance.mPackLayer; } }
 
     [Fact]
-    public void ANewDayOpensTheDailyPanelWithItsRewardTheSameDayNone()
+    public void ANewDayAfterAServerRestartOpensTheDailyPanelWithItsRewardTheSameDayNone()
     {
-        Game game = Game.Guest();
-        Assert.Contains("button Canvas/dailypanel/Btn_exit", game.Do("click Btn_Start", "wait 4", "show"));
+        Game game = Game.OnStage(levels: 1, stars: 3);
         Assert.Equal(new[] { true, false }, Page_Stage.Instance.dailypanel.GetComponent<DailyPanel>().confim.Take(2).Select(c => c.gameObject.activeSelf));
         Assert.Equal(new[] { 1, 0, 0 }, GameManager.Instance.Item_Times);
 
         Assert.DoesNotContain("dailypanel", new Game(data: game.Data).Do("wait 10", "click Btn_Start", "wait 4", "show"));
         Assert.Equal(new[] { 1, 0, 0 }, GameManager.Instance.Item_Times);
 
-        Game.Server.Today = Game.Day.AddDays(1);
+        Game.RestartServer(Game.Day.AddDays(1));
         try
         {
-            Assert.Contains("button Canvas/dailypanel/Btn_exit", new Game(data: game.Data).Do("wait 10", "click Btn_Start", "wait 4", "show"));
+            Game next = new Game(data: game.Data);
+            Assert.DoesNotContain("No File", next.Log("wait 10", "click Btn_Start", "wait 4"));
+            Assert.Contains("button Canvas/dailypanel/Btn_exit", next.Do("show"));
         }
         finally
         {
-            Game.Server.Today = Game.Day;
+            Game.RestartServer(Game.Day);
         }
+        Assert.Equal(3, GameManager.Instance.PlayerGameData.First(d => d.Pack_Name == "free-1" && d.Level == 1).Level_Star);
         Assert.Equal(new[] { true, true, false }, Page_Stage.Instance.dailypanel.GetComponent<DailyPanel>().confim.Take(3).Select(c => c.gameObject.activeSelf));
         Assert.Equal(new[] { 2, 0, 0 }, GameManager.Instance.Item_Times);
     }
