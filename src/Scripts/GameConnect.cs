@@ -135,11 +135,13 @@ namespace Rennerio
 
             WWWForm form = new WWWForm();
 
+            form.AddField("action", "Upload_PlayerData");
+
             form.AddField("UID", UID);
         
             form.AddBinaryData("saveFile", fileData, "saveFile"); 
             
-            WWW www = new WWW(string.Empty, form);//申請空字串 
+            WWW www = new WWW(ServerAddress, form);
 
             yield return www;
 
@@ -285,6 +287,12 @@ namespace Rennerio
                 }
 
                 yield return www;
+
+                if (!string.IsNullOrEmpty(www.error))
+                {
+                    if (isTimeOut != null) isTimeOut();
+                    yield break;
+                }
 
                 if (File.Exists(SavePath[i]))
                 {
@@ -539,6 +547,13 @@ namespace Rennerio
             
             IDictionary dir = (IDictionary)Json.Deserialize(www.text);
 
+            if (dir == null)
+            {
+                Callback("ErrorC");
+
+                yield break;
+            }
+
             Debug.Log(dir["result"].ToString());
 
             if (dir["result"].ToString() != "True")
@@ -558,6 +573,13 @@ namespace Rennerio
             WWW www2 = new WWW(dir["URL"].ToString());
 
             yield return www2;
+
+            if (!string.IsNullOrEmpty(www2.error))
+            {
+                Callback("ErrorC");
+
+                yield break;
+            }
 
             if (File.Exists(SavePath))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Facebook.Unity;
 using PictureHunt.Server;
@@ -53,6 +54,21 @@ public sealed class Game
     }
 
     public static string Url { get { return Server.Address + "/PictureHunt/index.php"; } }
+
+    // While the action runs, the server's free-1 has a seventh map, as when a pack gets a new level.
+    public static void WithASeventhMap(Action action)
+    {
+        List<MapInfo> maps = Server.Content.Packs[0].Stages[0].StageMap.Map;
+        maps.Add(new MapInfo { MapFileName = "free-1_7.json", BundlePath = "free-1/free-1_7", Version = 1, StageMapName = "新的一話" });
+        try
+        {
+            action();
+        }
+        finally
+        {
+            maps.RemoveAt(6);
+        }
+    }
 
     public string Data { get; private set; }
 

@@ -208,8 +208,10 @@ public class GamePlayTests
     {
         Game game = Play();
         Assert.Contains("button Canvas/FailFlow_Object[0]/Button_Shop_help[0]", game.Do(Then(Misses, "click Btn_Cancel", "wait 1", "click LoseButton_BackStage", "wait 3", "show")));
-        Assert.Contains("button Canvas/PurchasePanel/AskHelpReword/Btn_WatchReward", game.Do("click Button_Shop_help[0]", "wait 3", "click Btn_Purchase", "click Btn_AdVideo", "show"));
-        Assert.Contains("text Canvas/messagepanel/Text_Context: 獲得鑰匙和時鐘！", game.Do("click Btn_WatchReward", "wait 0.2", "show"));
+        Assert.Contains("button Canvas/PurchasePanel/AskHelpReword/Btn_WatchReward", game.Do("click Button_Shop_help[0]", "wait 3", "click Btn_Purchase", "click Btn_AdVideo", "click Btn_AdVideo", "show"));
+        string watched = game.Do("click Btn_WatchReward", "wait 0.2", "show");
+        Assert.Contains("text Canvas/messagepanel/Text_Context: 獲得鑰匙和時鐘！", watched);
+        Assert.Contains("text Canvas/Player_CurrencyCount: 6", watched);
         Assert.Equal(new[] { 2, 1, 1 }, GameManager.Instance.Item_Times);
         Assert.Contains("button Canvas/FailFlow_Object[2]/Btn_Close_help", game.Do("click messagepanel/Btn_Close", "show"));
         Assert.Contains("button Canvas/FailFlow_Object[3]/Btn_Back_help", game.Do("click Btn_Close_help", "show"));

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Facebook.MiniJSON;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Rennerio;
 using UnityEngine;
 using Xunit;
@@ -12,6 +15,8 @@ using Xunit;
 [Collection("Game")]
 public class ServerTests
 {
+    private const string NoServer = "http://127.0.0.1:1/PictureHunt/index.php";
+
     private static void Fresh(bool setUp = true)
     {
         EngineHost.Reset();
@@ -50,6 +55,40 @@ public class ServerTests
         string saved = JsonUtility.ToJson(new ListArrayToJson<GameData>(made));
         Fresh();
         Assert.Equal(saved, JsonUtility.ToJson(new ListArrayToJson<GameData>(Read(uid))));
+    }
+
+    [Fact]
+    public void AnUploadedFileIsKeptAsThePlayersData()
+    {
+        Fresh();
+        string uid = Guid.NewGuid().ToString("N"), file = Application.persistentDataPath + "/GameData.dat";
+        File.WriteAllText(file, "{\"data\":[]}");
+        Wait(s => GameConnect.Instance.UploadFile(uid, file, s));
+        Assert.Equal(File.ReadAllBytes(file), Game.Server.Account(uid).PlayerData);
+    }
+
+    [Fact]
+    public void AFailedDownloadSaysSoAndLeavesTheFileItWouldReplace()
+    {
+        // A server that says the player's data is kept at an address where nothing answers.
+        using (WebApplication elsewhere = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0" }))
+        {
+            elsewhere.Run(context => context.Response.WriteAsync("{\"result\":true,\"URL\":\"" + NoServer + "\"}"));
+            elsewhere.Start();
+            foreach (string server in new[] { NoServer, elsewhere.Urls.First() + "/index.php" })
+            {
+                Fresh(false);
+                GameConnect.Instance.SetUp(server);
+                File.WriteAllText(Application.persistentDataPath + "/GameData.dat", "kept");
+                Assert.Equal("ErrorC", Wait(s => GameConnect.Instance.DownLoadPlayerData("uid", Application.persistentDataPath + "/GameData.dat", s)));
+                Assert.Equal("kept", File.ReadAllText(Application.persistentDataPath + "/GameData.dat"));
+            }
+        }
+
+        string failed = null;
+        Assert.Null(Wait(s => GameConnect.Instance.DownLoadAssetBundle(new List<string> { NoServer }, new List<string> { Application.persistentDataPath + "/GameData.dat" }, null, s, null, () => failed = "timeout")));
+        Assert.Equal("timeout", failed);
+        Assert.Equal("kept", File.ReadAllText(Application.persistentDataPath + "/GameData.dat"));
     }
 
     [Fact]

@@ -64,6 +64,10 @@ public class ShopTests
         Assert.Contains("text Canvas/Player_CurrencyCount: 5", answer);
         Assert.Contains("購買失敗！", game.Do("click messagepanel/Btn_Close", "click Btn_Buy15", "show"));
         Assert.Equal(5, Game.Server.Account(game.UID).ChipA);
+
+        IAP.Instance.mController = null;
+        Assert.Contains("購買失敗！", game.Do("click messagepanel/Btn_Close", "click Btn_Buy10", "show"));
+        Assert.False(Page_Shop.Instance.loadingPanel.gameObject.activeSelf);
     }
 
     [Fact]

@@ -196,6 +196,14 @@ public class StageTests
     }
 
     [Fact]
+    public void EachPackNeedsTheHardStarsOfItsOwnMapsToOpenTheChallenge()
+    {
+        Game.WithASeventhMap(() => Game.OnStage(GameManager.Mode_Status.HardMode, "free-2", 6, 3));
+        Assert.True(Packs.Image_ChMode01.activeSelf);
+        Assert.Equal("free-2", GameManager.Instance.TagName);
+    }
+
+    [Fact]
     public void APacksBestChallengeTimeIsShown()
     {
         Game game = Game.OnStage();

@@ -27,13 +27,14 @@ public class StartTests
         raised.Version++;
         try
         {
-            Assert.Contains("scene: Title", new Game(data: first.Data).Do("wait 10"));
+            Game.WithASeventhMap(() => Assert.Contains("scene: Title", new Game(data: first.Data).Do("wait 10")));
         }
         finally
         {
             raised.Version--;
         }
         Assert.Equal(new[] { folder + "/free-2/free-2_3", folder + "/free-2_3.json" }, maps.Where(f => File.GetLastWriteTime(f) != old));
+        Assert.True(File.Exists(folder + "/free-1/free-1_7") && File.Exists(folder + "/free-1_7.json"));
     }
 
     [Fact]

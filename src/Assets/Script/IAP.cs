@@ -37,6 +37,8 @@ public class IAP : Singleton<IAP>, IStoreListener
                 }));
             }
         }
+        if (FinishInit == null) return;
+        FinishInit();
     }
     /// <summary>
     /// 2. Called when a purchase has completed.
@@ -102,8 +104,6 @@ public class IAP : Singleton<IAP>, IStoreListener
         builder.AddProduct("key03", ProductType.Consumable);
 
         UnityPurchasing.Initialize(this, builder);
-        if (FinishInit == null) return;
-        FinishInit();
 
     }
 

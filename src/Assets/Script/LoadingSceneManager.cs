@@ -43,6 +43,7 @@ public class LoadingSceneManager : MonoBehaviour {
                 ProgressBar_Loading.value = DisplayProgress;
                 yield return new WaitForEndOfFrame();
             }
+            yield return null;
         }
         toProgress = 1;
         Debug.Log(TargetScene);

@@ -305,7 +305,8 @@ public class CompanyLogo_GUI : MonoBehaviour {
 
                 for (int j = 0; j < server_stageMap.Count; j++)
                 {
-                    Debug.Log(((Dictionary<string, object>)local_stageMap[j])["Version"].ToString());
+                    if (j < local_stageMap.Count)
+                        Debug.Log(((Dictionary<string, object>)local_stageMap[j])["Version"].ToString());
                     Debug.Log("-----");
                     Debug.Log(((Dictionary<string, object>)server_stageMap[j])["Version"].ToString());
                     Debug.Log("-----");
@@ -313,7 +314,7 @@ public class CompanyLogo_GUI : MonoBehaviour {
                     Debug.Log("-----");
                     Debug.Log(((Dictionary<string, object>)server_stageMap[j])["MapFileName"].ToString());
 
-                    if ((((Dictionary<string, object>)local_stageMap[j])["Version"].ToString() != ((Dictionary<string, object>)server_stageMap[j])["Version"].ToString()) || (File.Exists(Singleton<GameManager>.Instance.DatafolderPath + "/" + ((Dictionary<string, object>)server_stageMap[j])["bundlePath"].ToString()) == false) || (File.Exists(Singleton<GameManager>.Instance.DatafolderPath + "/" + ((Dictionary<string, object>)server_stageMap[j])["MapFileName"].ToString()) == false))
+                    if ((j >= local_stageMap.Count) || (((Dictionary<string, object>)local_stageMap[j])["Version"].ToString() != ((Dictionary<string, object>)server_stageMap[j])["Version"].ToString()) || (File.Exists(Singleton<GameManager>.Instance.DatafolderPath + "/" + ((Dictionary<string, object>)server_stageMap[j])["bundlePath"].ToString()) == false) || (File.Exists(Singleton<GameManager>.Instance.DatafolderPath + "/" + ((Dictionary<string, object>)server_stageMap[j])["MapFileName"].ToString()) == false))
                     {
                         yield return StartCoroutine(GetServerStageDataURL(((Dictionary<string, object>)server_stageMap[j])["bundlePath"].ToString().Split('/')[0], 0, dir["Name"].ToString(), j + 1));
                     }

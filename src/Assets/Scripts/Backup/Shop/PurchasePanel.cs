@@ -35,6 +35,9 @@ public class PurchasePanel : MonoBehaviour {
         Btn_Close.onClick.AddListener(OnClick_Close);
 
         Btn_Close_help.onClick.AddListener(OnClick_Close);
+
+        Btn_WatchReward.onClick.AddListener(OnClick_Btn_WatchReward);
+        Btn_CancelWatch.onClick.AddListener(OnClick_Btn_CancelWatch);
     }
 
     private void OnEnable()
@@ -57,9 +60,6 @@ public class PurchasePanel : MonoBehaviour {
 
         if (GameManager.Instance.isFailFlow)
         {
-            Btn_WatchReward.onClick.AddListener(OnClick_Btn_WatchReward);
-            Btn_CancelWatch.onClick.AddListener(OnClick_Btn_CancelWatch);
-
             Page_Shop.Instance.FailFlow_Object[1].SetActive(false);
             AskHelpReword.gameObject.SetActive(true);
             return;
@@ -141,6 +141,11 @@ public class PurchasePanel : MonoBehaviour {
 
         //購買5把金鑰
         Page_Shop.Instance.loadingPanel.gameObject.SetActive(true);
+        if (IAP.Instance.mController == null)
+        {
+            IAP_FailPurchase();
+            return;
+        }
         IAP.Instance.mController.InitiatePurchase(IAP.Instance.mController.products.all[0]);
     }
 
@@ -150,6 +155,11 @@ public class PurchasePanel : MonoBehaviour {
 
         //購買10把金鑰
         Page_Shop.Instance.loadingPanel.gameObject.SetActive(true);
+        if (IAP.Instance.mController == null)
+        {
+            IAP_FailPurchase();
+            return;
+        }
         IAP.Instance.mController.InitiatePurchase(IAP.Instance.mController.products.all[1]);
     }
 
@@ -158,6 +168,11 @@ public class PurchasePanel : MonoBehaviour {
         Page_Shop.Instance.SoundPlayer.Play();
 
         Page_Shop.Instance.loadingPanel.gameObject.SetActive(true);
+        if (IAP.Instance.mController == null)
+        {
+            IAP_FailPurchase();
+            return;
+        }
         IAP.Instance.mController.InitiatePurchase(IAP.Instance.mController.products.all[2]);
     }
 

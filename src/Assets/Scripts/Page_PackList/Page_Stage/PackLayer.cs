@@ -287,12 +287,13 @@ public class PackLayer : MonoBehaviour {
             foreach (IDictionary pack in GameManager.Instance.PackJson)
             {
                 int count = 0;
+                int packMapcount = ((IList)((IDictionary)((IDictionary)((IList)pack["Stages"])[0])["StageMap"])["Map"]).Count;
                 for (int i = 0; i < GameManager.Instance.PlayerGameData.Count; i++)
                 {
                     if (pack["Name"].ToString() == GameManager.Instance.PlayerGameData[i].Pack_Name)
                     {
                         count += GameManager.Instance.PlayerGameData[i].H_Level_Star;
-                        if (count == mapcount * 3)
+                        if (count == packMapcount * 3)
                         {
                             GameManager.Instance.TagName = pack["Name"].ToString();
                             isSelect = true;
