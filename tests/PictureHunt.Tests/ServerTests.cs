@@ -70,6 +70,7 @@ public class ServerTests
     [Fact]
     public void AFailedDownloadSaysSoAndLeavesTheFileItWouldReplace()
     {
+        string file = null;
         // A server that says the player's data is kept at an address where nothing answers.
         using (WebApplication elsewhere = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0" }))
         {
@@ -79,16 +80,17 @@ public class ServerTests
             {
                 Fresh(false);
                 GameConnect.Instance.SetUp(server);
-                File.WriteAllText(Application.persistentDataPath + "/GameData.dat", "kept");
-                Assert.Equal("ErrorC", Wait(s => GameConnect.Instance.DownLoadPlayerData("uid", Application.persistentDataPath + "/GameData.dat", s)));
-                Assert.Equal("kept", File.ReadAllText(Application.persistentDataPath + "/GameData.dat"));
+                file = Application.persistentDataPath + "/GameData.dat";
+                File.WriteAllText(file, "kept");
+                Assert.Equal("ErrorC", Wait(s => GameConnect.Instance.DownLoadPlayerData("uid", file, s)));
+                Assert.Equal("kept", File.ReadAllText(file));
             }
         }
 
         string failed = null;
-        Assert.Null(Wait(s => GameConnect.Instance.DownLoadAssetBundle(new List<string> { NoServer }, new List<string> { Application.persistentDataPath + "/GameData.dat" }, null, s, null, () => failed = "timeout")));
+        Assert.Null(Wait(s => GameConnect.Instance.DownLoadAssetBundle(new List<string> { NoServer }, new List<string> { file }, null, s, null, () => failed = "timeout")));
         Assert.Equal("timeout", failed);
-        Assert.Equal("kept", File.ReadAllText(Application.persistentDataPath + "/GameData.dat"));
+        Assert.Equal("kept", File.ReadAllText(file));
     }
 
     [Fact]
