@@ -139,9 +139,9 @@ public class Page_GamePlay : MonoBehaviour
 
             Singleton<LoadAssetBundle>.Instance.LoadBundle("/" + bundlePath, "Background", (obj) =>
             {
-                Texture2D path = obj as Texture2D;
-                Check_Pictures[0].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
-                Check_Pictures[1].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                Texture2D texture = obj as Texture2D;
+                Check_Pictures[0].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+                Check_Pictures[1].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             });
             GameStartSetting();
         }
@@ -153,9 +153,9 @@ public class Page_GamePlay : MonoBehaviour
 
             Singleton<LoadAssetBundle>.Instance.LoadBundle("/" + bundlePath, "Background", (obj) =>
             {
-                Texture2D path = obj as Texture2D;
-                Check_Pictures[0].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
-                Check_Pictures[1].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                Texture2D texture = obj as Texture2D;
+                Check_Pictures[0].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+                Check_Pictures[1].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             });
         }
 
@@ -236,34 +236,34 @@ public class Page_GamePlay : MonoBehaviour
         {
             Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "CountDown_" + (i + 1) , (obj) =>
             {
-                Texture2D path = obj as Texture2D;
-                CountDownPanel.Sprite_Countdown[i] = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                Texture2D texture = obj as Texture2D;
+                CountDownPanel.Sprite_Countdown[i] = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             });
         }
         
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Background1", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Background.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Background.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "ErrorPoint_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             for (int i = 0; i < Seeds.Length; i++)
             {
                 Seeds[i].GetComponent<SeedsAnimation>().Set_Sprite1(sp);
 
-                Seeds[i].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                Seeds[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             }
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "ErrorPoint_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             for (int i = 0; i < Seeds.Length; i++)
             {
                 Seeds[i].GetComponent<SeedsAnimation>().Set_Sprite2(sp);
@@ -272,20 +272,20 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Time_Bar", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Slider_TimeBar.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Slider_TimeBar.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Time_Fill", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Time_Fill.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Time_Fill.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Life_ON", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             for (int i = 0; i < Hearts.Length; i++)
             {
                 Hearts[i].GetComponent<HeartAnimation>().Set_Sprite1(sp);
@@ -296,8 +296,8 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Life_OFF", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             for (int i = 0; i < Hearts.Length; i++)
             {
                 Hearts[i].GetComponent<HeartAnimation>().Set_Sprite2(sp);
@@ -307,197 +307,197 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Pause_OFF", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Btn_Pause.image.sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Btn_Pause.image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Pause_ON", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             Btn_Pause.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "TIME_ICON", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Clock.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Clock.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Win_end_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.WinButton_BackStage.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.WinButton_BackStage.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Win_end_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             ResultPanel.WinButton_BackStage.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Win_next_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.WinButton_Next.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.WinButton_Next.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Win_next_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             ResultPanel.WinButton_Next.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Win_return_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.WinButton_Replay.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.WinButton_Replay.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Win_return_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             ResultPanel.WinButton_Replay.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Book_Win", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.Icon_Book_Win.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.Icon_Book_Win.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Shine", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.Icon_Shine.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.Icon_Shine.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
         
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "star", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             for (int i = 0; i < ResultPanel.Star.Length; i++)
             {
-                ResultPanel.Star[i].GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                ResultPanel.Star[i].GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             }
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Book_Lose", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.LoseScreen.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.LoseScreen.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Lose_end_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.LoseButton_BackStage.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.LoseButton_BackStage.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Lose_end_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             ResultPanel.LoseButton_BackStage.spriteState = ss;
         });
         
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Lose_return_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.LoseButton_Replay.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.LoseButton_Replay.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Lose_return_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             ResultPanel.LoseButton_Replay.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "winner", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.Icon_WinStar.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.Icon_WinStar.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Lose", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            ResultPanel.Icon_LoseStar.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            ResultPanel.Icon_LoseStar.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
         
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Puase_Background", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            PausePanel.PauseWindows.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            PausePanel.PauseWindows.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_IconTitle", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            PausePanel.PauseTitle.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            PausePanel.PauseTitle.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_IconTitle2", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            PausePanel.Pause_IconTitle2.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            PausePanel.Pause_IconTitle2.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_continued_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            PausePanel.Btn_Continue.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            PausePanel.Btn_Continue.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_continued_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             PausePanel.Btn_Continue.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_return_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            PausePanel.Btn_RePlay.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            PausePanel.Btn_RePlay.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_return_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             PausePanel.Btn_RePlay.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_end_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            PausePanel.Btn_BackStage.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            PausePanel.Btn_BackStage.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Pause_end_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             PausePanel.Btn_BackStage.spriteState = ss;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Board", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             
             getHintPanel.HintWindow.sprite = sp;
             GameOverViewAdsPanel.Windows.sprite = sp;
@@ -506,8 +506,8 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "button_off", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             
             getHintPanel.Btn_Cost.image.sprite = sp;
             getHintPanel.Btn_Cancel.image.sprite = sp;
@@ -520,9 +520,9 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "button_on", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
+            Texture2D texture = obj as Texture2D;
             SpriteState ss = new SpriteState();
-            ss.pressedSprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            ss.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
 
             getHintPanel.Btn_Cost.spriteState = ss;
             getHintPanel.Btn_Cancel.spriteState = ss;
@@ -535,8 +535,8 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Base", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             
             getHintPanel.Icon_Base.sprite = sp;
             GameOverViewAdsPanel.Label_key.sprite = sp;
@@ -544,8 +544,8 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Key", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             
             getHintPanel.Icon_Key.sprite = sp;
             GameOverViewAdsPanel.Icon_key.sprite = sp;
@@ -553,22 +553,22 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Hintground", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Btn_Hint.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Btn_Hint.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Hint", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Hint_Sprite.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Hint_Sprite.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Icon_Hintground1", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             Window_ItemPanel.GetComponent<ItemSelectPanel>().Btn_TimeI.image.sprite = sp;
             Window_ItemPanel.GetComponent<ItemSelectPanel>().Btn_TimeII.image.sprite = sp;
             Window_ItemPanel.GetComponent<ItemSelectPanel>().Btn_TimeIII.image.sprite = sp;
@@ -576,26 +576,26 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "TimeI", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Window_ItemPanel.GetComponent<ItemSelectPanel>().Clock[0].GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Window_ItemPanel.GetComponent<ItemSelectPanel>().Clock[0].GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "TimeII", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Window_ItemPanel.GetComponent<ItemSelectPanel>().Clock[1].GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Window_ItemPanel.GetComponent<ItemSelectPanel>().Clock[1].GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "TimeIII", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Window_ItemPanel.GetComponent<ItemSelectPanel>().Clock[2].GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Window_ItemPanel.GetComponent<ItemSelectPanel>().Clock[2].GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "TalkWindows_source", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Sprite sp = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
 
             for (int i = 0; i < Window_ItemPanel.GetComponent<ItemSelectPanel>().Points.Length; i++)
             {
@@ -605,8 +605,8 @@ public class Page_GamePlay : MonoBehaviour
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "TalkWindows", (obj) =>
         {
-            Texture2D path = obj as Texture2D;
-            Window_ItemPanel.GetComponent<ItemSelectPanel>().MessageBox.GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+            Texture2D texture = obj as Texture2D;
+            Window_ItemPanel.GetComponent<ItemSelectPanel>().MessageBox.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.UnloadAssetBundle("/ui");
@@ -777,8 +777,8 @@ public class Page_GamePlay : MonoBehaviour
 
             Singleton<LoadAssetBundle>.Instance.LoadBundle("/" + Singleton<GameManager>.Instance.LoadBundlePath, dir["SpriteName"].ToString(), (obj) =>
             {
-                Texture2D path = obj as Texture2D;
-                ErrorPoint_TB[ObjName][0].GetComponent<Image>().sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                Texture2D texture = obj as Texture2D;
+                ErrorPoint_TB[ObjName][0].GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 ErrorPoint_TB[ObjName][0].GetComponent<ErrorPointClick>().Set(Convert.ToSingle(dir["PositionX"]), Convert.ToSingle(dir["PositionY"]), Convert.ToSingle(dir["ImageSizeX"]), Convert.ToSingle(dir["ImageSizeY"]));
                 ErrorPoint_TB[ObjName][1].GetComponent<ErrorPointClick>().Set(Convert.ToSingle(dir["PositionX"]), Convert.ToSingle(dir["PositionY"]), Convert.ToSingle(dir["ImageSizeX"]), Convert.ToSingle(dir["ImageSizeY"]));
             });
@@ -1120,8 +1120,8 @@ public class Page_GamePlay : MonoBehaviour
         {
             Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Life_ON", (obj) =>
             {
-                Texture2D path = obj as Texture2D;
-                Hearts[i].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                Texture2D texture = obj as Texture2D;
+                Hearts[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 Hearts[i].GetComponent<Image>().SetNativeSize();
             });
         }
@@ -1130,8 +1130,8 @@ public class Page_GamePlay : MonoBehaviour
         {
             Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "ErrorPoint_off", (obj) =>
             {
-                Texture2D path = obj as Texture2D;
-                Seeds[i].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                Texture2D texture = obj as Texture2D;
+                Seeds[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 Seeds[i].GetComponent<Image>().SetNativeSize();
             });
         }
@@ -1344,8 +1344,8 @@ public class Page_GamePlay : MonoBehaviour
                     {
                         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Life_ON", (obj) =>
                         {
-                            Texture2D path = obj as Texture2D;
-                            Hearts[i].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                            Texture2D texture = obj as Texture2D;
+                            Hearts[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                             Hearts[i].GetComponent<Image>().SetNativeSize();
                         });
                     }
@@ -1353,8 +1353,8 @@ public class Page_GamePlay : MonoBehaviour
                     {
                         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Life_OFF", (obj) =>
                         {
-                            Texture2D path = obj as Texture2D;
-                            Hearts[i].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                            Texture2D texture = obj as Texture2D;
+                            Hearts[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                             Hearts[i].GetComponent<Image>().SetNativeSize();
                         });
                     }
@@ -1406,8 +1406,8 @@ public class Page_GamePlay : MonoBehaviour
                         {
                             Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Life_ON", (obj) =>
                             {
-                                Texture2D path = obj as Texture2D;
-                                Hearts[i].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                                Texture2D texture = obj as Texture2D;
+                                Hearts[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                                 Hearts[i].GetComponent<Image>().SetNativeSize();
                             });
                         }
@@ -1415,8 +1415,8 @@ public class Page_GamePlay : MonoBehaviour
                         {
                             Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Life_OFF", (obj) =>
                             {
-                                Texture2D path = obj as Texture2D;
-                                Hearts[i].sprite = Sprite.Create(path, new Rect(0, 0, path.width, path.height), Vector2.zero);
+                                Texture2D texture = obj as Texture2D;
+                                Hearts[i].sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                                 Hearts[i].GetComponent<Image>().SetNativeSize();
                             });
                         }
