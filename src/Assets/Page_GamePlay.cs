@@ -792,34 +792,34 @@ public class Page_GamePlay : MonoBehaviour
     	
 	void Trigger_TouchEvent(Vector3 triggerPosition)
 	{
-        Vector2 position = (Vector2)Camera.main.ScreenToWorldPoint(triggerPosition);
+        Vector2 position = Camera.main.ScreenToWorldPoint(triggerPosition);
 
 		RaycastHit2D hit = Physics2D.Raycast(position, Vector2.zero);
 		
 		if (hit.collider != null) 
 		{
-            var ps = hit.transform.GetComponent<ErrorPointClick>();
+            var point = hit.transform.GetComponent<ErrorPointClick>();
 
-            if(ps != null)
+            if(point != null)
             {
-                Debug.Log("[name]:" + ps.name);
+                Debug.Log("[name]:" + point.name);
 
-                if (ErrorPoint_TB.ContainsKey(ps.name))
+                if (ErrorPoint_TB.ContainsKey(point.name))
                 {
-                    if (!ErrorPoint_IsFind[ps.name])
+                    if (!ErrorPoint_IsFind[point.name])
                     {
-                        Debug.Log("[name1]:" + ps.name);
+                        Debug.Log("[name1]:" + point.name);
 
                         SoundPlayer.clip = Sound_Right;
                         SoundPlayer.Play();
 
-                        ErrorPoint_IsFind[ps.name] = true;
+                        ErrorPoint_IsFind[point.name] = true;
 
                         StartCoroutine(Seeds[FoundErrorCount].GetComponent<SeedsAnimation>().ChangeSprite());
                         FoundErrorCount++;
 
-                        ErrorPoint_TB[ps.name][0].GetComponent<ErrorPointClick>().Play_Anime(triggerPosition);
-                        ErrorPoint_TB[ps.name][1].GetComponent<ErrorPointClick>().Play_Anime(triggerPosition);
+                        ErrorPoint_TB[point.name][0].GetComponent<ErrorPointClick>().Play_Anime(triggerPosition);
+                        ErrorPoint_TB[point.name][1].GetComponent<ErrorPointClick>().Play_Anime(triggerPosition);
 
 
                         if (FoundErrorCount == 5)
@@ -830,12 +830,12 @@ public class Page_GamePlay : MonoBehaviour
                 }
                 else
                 {
-                    Debug.Log("[name2]:" + ps.name);
+                    Debug.Log("[name2]:" + point.name);
 
                     SoundPlayer.clip = Sound_Error;
                     SoundPlayer.Play();
 
-                    ps.Play_Anime(position);
+                    point.Play_Anime(position);
 
                     LifeCount--;
                     StartCoroutine(Hearts[LifeCount].GetComponent<HeartAnimation>().ChangeSprite());
@@ -992,11 +992,11 @@ public class Page_GamePlay : MonoBehaviour
                                     {
                                         loadingPanel.gameObject.SetActive(false);
 
-                                        var jsonase = ((IDictionary)Facebook.MiniJSON.Json.Deserialize(s));
+                                        var json = (IDictionary)Facebook.MiniJSON.Json.Deserialize(s);
 
-                                        if (jsonase.Contains("result"))
+                                        if (json.Contains("result"))
                                         {
-                                            if (jsonase["result"].ToString() == "0")
+                                            if (json["result"].ToString() == "0")
                                             {
                                                 Singleton<GameManager>.Instance.CurrentDLCFlow = GameManager.DLCFlow.GotoShop;
                                                 Singleton<GameManager>.Instance.isDLCFlow = true;
@@ -1222,7 +1222,7 @@ public class Page_GamePlay : MonoBehaviour
 
             loadingPanel.gameObject.SetActive(false);
 
-            var json = ((IDictionary)Facebook.MiniJSON.Json.Deserialize(s));
+            var json = (IDictionary)Facebook.MiniJSON.Json.Deserialize(s);
 
             if (json.Contains("result"))
             {
@@ -1287,7 +1287,7 @@ public class Page_GamePlay : MonoBehaviour
 
                                                 Debug.Log("[OnClick_UserItem]: " + s);
 
-                                                var json = ((IDictionary)Facebook.MiniJSON.Json.Deserialize(s));
+                                                var json = (IDictionary)Facebook.MiniJSON.Json.Deserialize(s);
                                                 Debug.Log(json["result"].ToString());
                                                 if (json["result"].ToString() == "False")
                                                 {
@@ -1313,7 +1313,7 @@ public class Page_GamePlay : MonoBehaviour
 
             Debug.Log("[cost gameover] " + s);
 
-            var json = ((IDictionary)Facebook.MiniJSON.Json.Deserialize(s));
+            var json = (IDictionary)Facebook.MiniJSON.Json.Deserialize(s);
 
             if (json.Contains("result"))
             {
