@@ -225,8 +225,7 @@ public class Page_Stage : MonoBehaviour
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "buy_on", delegate (UnityEngine.Object obj)
         {
             Texture2D texture = obj as Texture2D;
-            SpriteState state;
-            state = new SpriteState();
+            SpriteState state = new SpriteState();
             state.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             Btn_Currency.spriteState = state;
         });
@@ -360,18 +359,18 @@ public class Page_Stage : MonoBehaviour
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Star_On", delegate (UnityEngine.Object obj)
         {
             Texture2D texture = obj as Texture2D;
-            Sprite txt = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+            Sprite mysprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             for (int i = 0; i < mStageLayer.Image_StarTop.Length; i++)
             {
-                mStageLayer.Image_StarTop[i].sprite = txt;
+                mStageLayer.Image_StarTop[i].sprite = mysprite;
             }
             for (int i = 0; i < mStageLayer.Image_StarMid.Length; i++)
             {
-                mStageLayer.Image_StarMid[i].sprite = txt;
+                mStageLayer.Image_StarMid[i].sprite = mysprite;
             }
             for (int i = 0; i < mStageLayer.Image_StarButtom.Length; i++)
             {
-                mStageLayer.Image_StarButtom[i].sprite = txt;
+                mStageLayer.Image_StarButtom[i].sprite = mysprite;
             }
         });
 
@@ -497,17 +496,16 @@ public class Page_Stage : MonoBehaviour
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Close_N", delegate (UnityEngine.Object obj)
         {
             Texture2D texture = obj as Texture2D;
-            Sprite mysprite_on = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-            SetupPanel.GetComponent<SetupPanel>().Btn_Close.image.sprite = mysprite_on;
-            SetupPanel.GetComponent<SetupPanel>().Btn_CloseCast.image.sprite = mysprite_on;
-            sharePanel.Btn_Close.image.sprite = mysprite_on;
+            Sprite mysprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+            SetupPanel.GetComponent<SetupPanel>().Btn_Close.image.sprite = mysprite;
+            SetupPanel.GetComponent<SetupPanel>().Btn_CloseCast.image.sprite = mysprite;
+            sharePanel.Btn_Close.image.sprite = mysprite;
         });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Close_P", delegate (UnityEngine.Object obj)
         {
             Texture2D texture = obj as Texture2D;
-            SpriteState state;
-            state = new SpriteState();
+            SpriteState state = new SpriteState();
             state.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             SetupPanel.GetComponent<SetupPanel>().Btn_Close.spriteState = state;
             SetupPanel.GetComponent<SetupPanel>().Btn_CloseCast.spriteState = state;
@@ -523,16 +521,15 @@ public class Page_Stage : MonoBehaviour
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Change_off", delegate (UnityEngine.Object obj)
          {
              Texture2D texture = obj as Texture2D;
-             Sprite mysprite_on = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-             SetupPanel.GetComponent<SetupPanel>().Btn_LanguageChangeRight.image.sprite = mysprite_on;
-             SetupPanel.GetComponent<SetupPanel>().Btn_LanguageChangeLeft.image.sprite = mysprite_on;
+             Sprite mysprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+             SetupPanel.GetComponent<SetupPanel>().Btn_LanguageChangeRight.image.sprite = mysprite;
+             SetupPanel.GetComponent<SetupPanel>().Btn_LanguageChangeLeft.image.sprite = mysprite;
          });
 
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Change_on", delegate (UnityEngine.Object obj)
          {
              Texture2D texture = obj as Texture2D;
-             SpriteState state;
-             state = new SpriteState();
+             SpriteState state = new SpriteState();
              state.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
              SetupPanel.GetComponent<SetupPanel>().Btn_LanguageChangeRight.spriteState = state;
              SetupPanel.GetComponent<SetupPanel>().Btn_LanguageChangeLeft.spriteState = state;
@@ -579,8 +576,7 @@ public class Page_Stage : MonoBehaviour
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Btn_Close_P", delegate (UnityEngine.Object obj)
          {
              Texture2D texture = obj as Texture2D;
-             SpriteState state;
-             state = new SpriteState();
+             SpriteState state = new SpriteState();
              state.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
              dailypanel.GetComponent<DailyPanel>().Btn_exit.spriteState = state;
          });
@@ -669,8 +665,7 @@ public class Page_Stage : MonoBehaviour
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "Yes_ON", delegate (UnityEngine.Object obj)
          {
              Texture2D texture = obj as Texture2D;
-             SpriteState state;
-             state = new SpriteState();
+             SpriteState state = new SpriteState();
              state.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
              Btn_GoBuyDLC.spriteState = state;
 
@@ -685,8 +680,7 @@ public class Page_Stage : MonoBehaviour
         Singleton<UI_LoadAssetBundle>.Instance.LoadBundle("/ui", "NO_ON", delegate (UnityEngine.Object obj)
          {
              Texture2D texture = obj as Texture2D;
-             SpriteState state;
-             state = new SpriteState();
+             SpriteState state = new SpriteState();
              state.pressedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
              Btn_CloseBuyDLC.spriteState = state;
 
@@ -772,10 +766,10 @@ public class Page_Stage : MonoBehaviour
         Singleton<DailyLogin>.Instance.Update_Reward(delegate (string s)
         {
             Debug.Log(s);
-            IDictionary Ac = Json.Deserialize(s) as IDictionary;
-            Singleton<GameManager>.Instance.Item_Times[0] = System.Convert.ToInt32(Ac["TimeItemICount"]);
-            Singleton<GameManager>.Instance.Item_Times[1] = System.Convert.ToInt32(Ac["TimeItemIICount"]);
-            Singleton<GameManager>.Instance.Item_Times[2] = System.Convert.ToInt32(Ac["TimeItemIIICount"]);
+            IDictionary dir = Json.Deserialize(s) as IDictionary;
+            Singleton<GameManager>.Instance.Item_Times[0] = System.Convert.ToInt32(dir["TimeItemICount"]);
+            Singleton<GameManager>.Instance.Item_Times[1] = System.Convert.ToInt32(dir["TimeItemIICount"]);
+            Singleton<GameManager>.Instance.Item_Times[2] = System.Convert.ToInt32(dir["TimeItemIIICount"]);
         });
         //-----------------------------------------------------------------------
     }
@@ -787,10 +781,10 @@ public class Page_Stage : MonoBehaviour
 
         Singleton<DailyLogin>.Instance.QueryItme(delegate (string s)
         {
-            IDictionary Ac = Json.Deserialize(s) as IDictionary;
-            Singleton<GameManager>.Instance.Item_Times[0] = System.Convert.ToInt32(Ac["TimeItemICount"]);
-            Singleton<GameManager>.Instance.Item_Times[1] = System.Convert.ToInt32(Ac["TimeItemIICount"]);
-            Singleton<GameManager>.Instance.Item_Times[2] = System.Convert.ToInt32(Ac["TimeItemIIICount"]);
+            IDictionary dir = Json.Deserialize(s) as IDictionary;
+            Singleton<GameManager>.Instance.Item_Times[0] = System.Convert.ToInt32(dir["TimeItemICount"]);
+            Singleton<GameManager>.Instance.Item_Times[1] = System.Convert.ToInt32(dir["TimeItemIICount"]);
+            Singleton<GameManager>.Instance.Item_Times[2] = System.Convert.ToInt32(dir["TimeItemIIICount"]);
         });
     }
 
@@ -816,8 +810,8 @@ public class Page_Stage : MonoBehaviour
         //小提示
         if (PlayerPrefs.HasKey("FB_ShareCD"))
         {
-            TimeSpan Time1 = DateTime.Now - Convert.ToDateTime(PlayerPrefs.GetString("FB_ShareCD"));
-            if (Time1.Days >= 1 || Time1.Hours >= 8)
+            TimeSpan span = DateTime.Now - Convert.ToDateTime(PlayerPrefs.GetString("FB_ShareCD"));
+            if (span.Days >= 1 || span.Hours >= 8)
             {
                 BubbleWindow.gameObject.SetActive(true);
             }
@@ -835,8 +829,8 @@ public class Page_Stage : MonoBehaviour
         //小提示
         if (PlayerPrefs.HasKey("FB_InviteCD"))
         {
-            TimeSpan Time1 = DateTime.Now - Convert.ToDateTime(PlayerPrefs.GetString("FB_InviteCD"));
-            if (Time1.Days >= 1 || Time1.Hours >= 8)
+            TimeSpan span = DateTime.Now - Convert.ToDateTime(PlayerPrefs.GetString("FB_InviteCD"));
+            if (span.Days >= 1 || span.Hours >= 8)
             {
                 if (BubbleWindow.gameObject.activeInHierarchy == false)
                 {
