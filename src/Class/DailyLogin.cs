@@ -31,12 +31,12 @@ public class DailyLogin : Singleton<DailyLogin>
     {
         RewardCount = Convert.ToInt32(incomeData["RewardCount"]);
         Unix_LastRewardDate = incomeData["LastRewardDate"].ToString();
-        int ymd3 = Convert.ToInt32(incomeData["LastRewardDate"]);
-        if (ymd3 != 0) LastRewardDate = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(ymd3);
+        int lastRewardSeconds = Convert.ToInt32(incomeData["LastRewardDate"]);
+        if (lastRewardSeconds != 0) LastRewardDate = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(lastRewardSeconds);
 
         Unix_Today = incomeData["Today"].ToString();
-        int ymd2 = Convert.ToInt32(incomeData["Today"]);
-        Today = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(ymd2);
+        int todaySeconds = Convert.ToInt32(incomeData["Today"]);
+        Today = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(todaySeconds);
     }
 
     //檢查是否可領取
@@ -60,8 +60,8 @@ public class DailyLogin : Singleton<DailyLogin>
         RewardCount++;
 
         Unix_LastRewardDate = Unix_Today;
-        int ymd2 = Convert.ToInt32(Unix_Today);
-        LastRewardDate = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(ymd2);
+        int todaySeconds = Convert.ToInt32(Unix_Today);
+        LastRewardDate = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(todaySeconds);
 
         Rennerio.GameConnect.Instance.Update_QueryDailyInfo(GameManager.Instance.PlayerUID, RewardCount, Unix_Today, Callback);
     }
