@@ -200,66 +200,66 @@ public class StageLayer : MonoBehaviour
 
             if (Singleton<GameManager>.Instance.CurrentModeStatus == GameManager.Mode_Status.EasyMode)
             {
-                List<GameData> GameData = new List<GameData>();
+                List<GameData> PackData = new List<GameData>();
 
-                for (int data = 0; data < Singleton<GameManager>.Instance.PlayerGameData.Count; data++)
+                for (int index = 0; index < Singleton<GameManager>.Instance.PlayerGameData.Count; index++)
                 {
-                    if (Singleton<GameManager>.Instance.PlayerGameData[data].Pack_Name == Singleton<GameManager>.Instance.TagName)
+                    if (Singleton<GameManager>.Instance.PlayerGameData[index].Pack_Name == Singleton<GameManager>.Instance.TagName)
                     {
-                        GameData.Add(Singleton<GameManager>.Instance.PlayerGameData[data]);
+                        PackData.Add(Singleton<GameManager>.Instance.PlayerGameData[index]);
                     }
                 }
 
-                Debug.Log(GameData[(Currentcount + i) - 1].Level);
-                Debug.Log(GameData [(Currentcount + i) - 1].Level_Star);
-                if ( GameData[(Currentcount + i) - 1].Level != 1)
+                Debug.Log(PackData[(Currentcount + i) - 1].Level);
+                Debug.Log(PackData [(Currentcount + i) - 1].Level_Star);
+                if ( PackData[(Currentcount + i) - 1].Level != 1)
                 {
-                    if (GameData[((Currentcount + i) - 1) - 1].Level_Star <= 0)
+                    if (PackData[((Currentcount + i) - 1) - 1].Level_Star <= 0)
                     {
                         Btn_EnterGame[i].interactable = false;
                     }
                     else
                     {
                         Btn_EnterGame[i].interactable = true;
-                        switchStarOpen(i, GameData[(Currentcount + i) - 1].Level_Star);
+                        switchStarOpen(i, PackData[(Currentcount + i) - 1].Level_Star);
                     }
                 }
                 else
                 {
                     Btn_EnterGame[i].interactable = true;
-                    switchStarOpen(i, GameData[(Currentcount + i) - 1].Level_Star);
+                    switchStarOpen(i, PackData[(Currentcount + i) - 1].Level_Star);
                 }
             }
             else if(Singleton<GameManager>.Instance.CurrentModeStatus == GameManager.Mode_Status.HardMode)
             {
-                List<GameData> GameData = new List<GameData>();
+                List<GameData> PackData = new List<GameData>();
 
-                for (int data = 0; data < Singleton<GameManager>.Instance.PlayerGameData.Count; data++)
+                for (int index = 0; index < Singleton<GameManager>.Instance.PlayerGameData.Count; index++)
                 {
-                    if (Singleton<GameManager>.Instance.PlayerGameData[data].Pack_Name == Singleton<GameManager>.Instance.TagName)
+                    if (Singleton<GameManager>.Instance.PlayerGameData[index].Pack_Name == Singleton<GameManager>.Instance.TagName)
                     {
-                        GameData.Add(Singleton<GameManager>.Instance.PlayerGameData[data]);
+                        PackData.Add(Singleton<GameManager>.Instance.PlayerGameData[index]);
                     }
                 }
 
-                Debug.Log(GameData[(Currentcount + i) - 1].Level);
-                Debug.Log(GameData[(Currentcount + i) - 1].H_Level_Star);
-                if (GameData[(Currentcount + i) - 1].Level != 1)
+                Debug.Log(PackData[(Currentcount + i) - 1].Level);
+                Debug.Log(PackData[(Currentcount + i) - 1].H_Level_Star);
+                if (PackData[(Currentcount + i) - 1].Level != 1)
                 {
-                    if (GameData[((Currentcount + i) - 1) - 1].H_Level_Star <= 0)
+                    if (PackData[((Currentcount + i) - 1) - 1].H_Level_Star <= 0)
                     {
                         Btn_EnterGame[i].interactable = false;
                     }
                     else
                     {
                         Btn_EnterGame[i].interactable = true;
-                        switchStarOpen(i, GameData[(Currentcount + i) - 1].H_Level_Star);
+                        switchStarOpen(i, PackData[(Currentcount + i) - 1].H_Level_Star);
                     }
                 }
                 else
                 {
                     Btn_EnterGame[i].interactable = true;
-                    switchStarOpen(i, GameData[(Currentcount + i) - 1].H_Level_Star);
+                    switchStarOpen(i, PackData[(Currentcount + i) - 1].H_Level_Star);
                 }
             }
             
