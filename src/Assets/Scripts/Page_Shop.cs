@@ -295,11 +295,11 @@ public class Page_Shop : MonoBehaviour {
 		loadingPanel.gameObject.SetActive(true);
 		InitStageChipCount = Singleton<GameManager>.Instance.ShopPackInfo.Count;
 		for(int i=0; i < Singleton<GameManager>.Instance.ShopPackInfo.Count; i++){
-			GameObject CloneBooks = Instantiate(Prefab_Books, Layer) as GameObject;
+			GameObject CloneBooks = Instantiate(Prefab_Books, Layer);
 			CloneBooks.transform.localPosition = new Vector3(CloneBooks.transform.localPosition.x, CloneBooks.transform.localPosition.y, 0);
 			CloneBooks.transform.localScale = Vector3.one;
-			IDictionary Temp = (IDictionary)Singleton<GameManager>.Instance.ShopPackInfo[i];
-			CloneBooks.GetComponent<PuzzleClip>().Set(Temp["PackName"].ToString(), Temp["PackId"].ToString());
+			IDictionary shopItem = (IDictionary)Singleton<GameManager>.Instance.ShopPackInfo[i];
+			CloneBooks.GetComponent<PuzzleClip>().Set(shopItem["PackName"].ToString(), shopItem["PackId"].ToString());
 		}
 	}
 
