@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 public class CompanyLogo_GUI : MonoBehaviour {
 
-    public StartUpStatus mCurrentStatus = new StartUpStatus();
+    public StartUpStatus mCurrentStatus;
 
     public enum StartUpStatus
     {
@@ -380,10 +380,10 @@ public class CompanyLogo_GUI : MonoBehaviour {
             Debug.Log("[counts]:" + counts);
         }, whole =>
         {
-            StreamWriter Write = new StreamWriter(Application.persistentDataPath + "/Pack.txt", false);
+            StreamWriter writer = new StreamWriter(Application.persistentDataPath + "/Pack.txt", false);
 
-            Write.Write(txt);
-            Write.Close();
+            writer.Write(txt);
+            writer.Close();
             mPanel_DownloadPanel.Close_ProgressBar();
             ChangeStartUpStatus(StartUpStatus.LoadSence);
         }, progress =>
