@@ -109,7 +109,7 @@ public class ResultLayer : MonoBehaviour {
 				float time = Page_GamePlay.Instance.Slider_TimeBar.maxValue - Page_GamePlay.Instance.Slider_TimeBar.value;
 				Singleton<GameManager>.Instance.Challenge_GameTotalTime += time;
 				ContentText.text = "通過了第" + Singleton<GameManager>.Instance.CurrentChallengeMode_Count + "關!" + "還有" + remainedStage + "關";
-				TimeText.text = "消耗時間:" + System.Convert.ToSingle(time).ToString("f2") + "秒";
+				TimeText.text = "消耗時間:" + time.ToString("f2") + "秒";
 			} else {
 				float time = Page_GamePlay.Instance.Slider_TimeBar.maxValue - Page_GamePlay.Instance.Slider_TimeBar.value;
 				if (Singleton<GameManager>.Instance.CurrentChallengeMode == GameManager.Sellect_ChallengeMode.One) {  
@@ -127,7 +127,7 @@ public class ResultLayer : MonoBehaviour {
 							Singleton<GameManager>.Instance.PlayerCurrency = System.Convert.ToInt32(returnData["ChipA"]);
 						}
 						ContentText.text = "挑戰模式一完美過關!";
-						TimeText.text = "總消耗時間:" + System.Convert.ToSingle(Singleton<GameManager>.Instance.Challenge_GameTotalTime).ToString("f2") + "秒";
+						TimeText.text = "總消耗時間:" + Singleton<GameManager>.Instance.Challenge_GameTotalTime.ToString("f2") + "秒";
 
 						for (var i = 0; i < ChallengeStar.Length; i++)
 						{
@@ -161,7 +161,7 @@ public class ResultLayer : MonoBehaviour {
 			Page_GamePlay.Instance.loadingPanel.gameObject.SetActive (true);
 			Page_GamePlay.Instance.SaveStatus = "Lose";
 			Challenge_showLose ();
-			TimeLostText.text = "總消耗時間:" + System.Convert.ToSingle(totaltime).ToString("f2") + "秒";
+			TimeLostText.text = "總消耗時間:" + totaltime.ToString("f2") + "秒";
 		}
 
 		Singleton<GameManager>.Instance.MusicPlayer.Play ();

@@ -78,7 +78,7 @@ public class ErrorPointClick : MonoBehaviour
 
         prefab.transform.SetParent(GameObject.Find("Canvas").transform);
         prefab.transform.localScale = Vector3.zero;
-        prefab.GetComponent<RectTransform>().position = (Vector3)Triggerposition;
+        prefab.GetComponent<RectTransform>().position = Triggerposition;
 
         Destroy(prefab, .8f);
     }

@@ -309,7 +309,7 @@ public class Page_Title : MonoBehaviour
 
     void LoadSence()
     {
-        Btn_Facebook_Login.gameObject.gameObject.SetActive(false);
+        Btn_Facebook_Login.gameObject.SetActive(false);
         Btn_Guest_Login.gameObject.SetActive(false);
         Btn_Start.gameObject.SetActive(true);
     }
