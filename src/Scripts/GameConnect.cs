@@ -11,11 +11,6 @@ namespace Rennerio
     {
         private string ServerAddress = string.Empty;
 
-
-        public GameConnect()
-        {
-        }
-
         public bool SetUp(string ServerIP)
         {
             if(ServerAddress == string.Empty)
