@@ -22,7 +22,6 @@ public class FooterMenu : MonoBehaviour {
     public Button Button_FB_out;
     public Image[] BubbleWindow;
     public Image[] Icon_keys;
-	static Action<string> mv;
 
 	void Awake ()
 	{

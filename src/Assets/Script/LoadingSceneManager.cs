@@ -75,7 +75,7 @@ public class LoadingSceneManager : MonoBehaviour {
             }
             
             GameManager.Instance.MapFileName = mapPaths;
-            string texts = Singleton<SL_JsonManager>.Instance.LoadJsonData(GameManager.Instance.DatafolderPath + "/" + GameManager.Instance.MapFileName + "");
+            string texts = Singleton<SL_JsonManager>.Instance.LoadJsonData(GameManager.Instance.DatafolderPath + "/" + GameManager.Instance.MapFileName);
             Debug.Log("[text]:" + texts);
             GameManager.Instance.PlayingStageItemData = (Json.Deserialize(texts) as IDictionary)["ErrorPoint"] as IList; //取得物件位置
             Singleton<Audio_LoadAssetBundle>.Instance.LoadBundle("/music", GameManager.Instance.TagName, (Object obj) => {
